@@ -45,7 +45,7 @@ public class IPAddressInfo
         // never holds an unparsable address except the initial empty string.
         set
         {
-            if (isVlaidIP(value))
+            if (NEM.Globals.isVlaidIP(value))
             {
                 _IP = value;
             }
@@ -77,7 +77,7 @@ public class IPAddressInfo
         get { return _GateWay; }
         set 
         {
-            if (isVlaidIP(value))
+            if (NEM.Globals.isVlaidIP(value))
             {
                 _GateWay = value;
             }

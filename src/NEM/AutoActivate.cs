@@ -1,4 +1,8 @@
+using System;
 using System.ComponentModel;
+using System.Linq;
+using System.Net.NetworkInformation;
+using NEM.Networking_Classes;
 
 namespace NEM {
     /// <summary>
@@ -86,6 +90,32 @@ namespace NEM {
             // depends on using the same dash-separated form.
             get { return _DhcpMacAddress; }
             set { _DhcpMacAddress = value; }
+        }
+
+        /// <summary>
+        /// True when at least one value is set and each value set holds now: the DNS suffix of an
+        /// interface that is up, a DHCP server that answers a ping, and that server's MAC.
+        /// </summary>
+        public bool Matches() {
+            bool lvSuccess;
+            if (_dnsSuffix == string.Empty && _DhcpAddress == string.Empty && _DhcpMacAddress == string.Empty) {
+                return false;
+            }
+
+            if (_dnsSuffix != string.Empty && !NetworkInterface.GetAllNetworkInterfaces().Any(lvInterface =>
+                lvInterface.OperationalStatus == OperationalStatus.Up && lvInterface.GetIPProperties().DnsSuffix == _dnsSuffix)) {
+                return false;
+            }
+
+            if (_DhcpAddress != string.Empty) {
+                NetworkFunctions.PingAddress(_DhcpAddress, out lvSuccess);
+                if (!lvSuccess) {
+                    return false;
+                }
+            }
+
+            return _DhcpMacAddress == string.Empty ||
+                string.Equals(_DhcpMacAddress, NetworkFunctions.GetMacAddress(_DhcpAddress, out lvSuccess), StringComparison.OrdinalIgnoreCase);
         }
 
         public override string ToString() {

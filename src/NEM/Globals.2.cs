@@ -202,7 +202,6 @@ namespace NEM
                     result = false;
                     Logger.LogMessage($"Failed to load Application Settings from file. ", fileloadx);
                 }
-                result = false;
             }
             // The logger's folder and file name are taken from whatever settings are current, so
             // they come from the defaults when loading failed and from the loaded values when it
