@@ -45,7 +45,7 @@ public class IPAddressInfo
         // never holds an unparsable address except the initial empty string.
         set
         {
-            if (NEM.Globals.isVlaidIP(value))
+            if (isVlaidIP(value))
             {
                 _IP = value;
             }
@@ -77,7 +77,7 @@ public class IPAddressInfo
         get { return _GateWay; }
         set 
         {
-            if (NEM.Globals.isVlaidIP(value))
+            if (isVlaidIP(value))
             {
                 _GateWay = value;
             }
@@ -139,6 +139,10 @@ public class IPAddressInfo
                     break;
                     
             }
+        }
+        else
+        {
+            lvReturn = false;
         }
 
         return lvReturn;

@@ -72,6 +72,7 @@ namespace NEM
                     // The whole settings object is stored as one JSON string under a single value
                     // name. Loading reads back that same name.
                     key.SetValue("Application Settings", ApplicationSettings.ToJson(), RegistryValueKind.ExpandString);
+                    key.Close();
                     Logger.LogMessage($"Saved settings to Registry key.");
                 }
                 catch(Exception registryx)
@@ -164,6 +165,7 @@ namespace NEM
                        // GetValue returns null when the value is missing, and ToString on it
                        // throws. The catch below then turns that into a false result.
                        ApplicationSettings = appsettingJson.FromJson<ApplicationSettings>();
+                       key.Close();
                     }
                 }
                 catch (Exception savesettx)

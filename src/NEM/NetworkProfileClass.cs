@@ -186,6 +186,7 @@ namespace NEM {
 
                 registry.SetValue("ProxyServer", ProxyInformation.IPAddress + ":" + ProxyInformation.Port);
                 registry.SetValue("ProxyEnable", ProxyInformation.EnableProxy ? 1 : 0);
+                registry.Close();
 
                 //Successfully changes, wininet doesn't recognize the change without doing this.
                 settingsReturn = InternetSetOption(IntPtr.Zero, INTERNET_OPTION_SETTINGS_CHANGED, IntPtr.Zero, 0);

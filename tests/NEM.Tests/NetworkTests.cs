@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
+using System.Threading;
 using Microsoft.Win32;
 using NEM.Networking_Classes;
 using Xunit;
@@ -73,6 +75,35 @@ namespace NEM.Tests
             Assert.False(lvSuccess);
             Assert.Equal(string.Empty, NetworkFunctions.GetMacAddress("not an address", out lvSuccess));
             Assert.False(lvSuccess);
+        }
+
+        [Fact]
+        public void TestProxyCredentialsAnswersEveryRepeatedCheck()
+        {
+            using (HttpListener lvListener = new HttpListener())
+            {
+                lvListener.Prefixes.Add("http://127.0.0.1:48080/");
+                lvListener.Start();
+                // Each request is answered 200 until the listener closes.
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            lvListener.GetContext().Response.Close();
+                        }
+                    }
+                    catch (HttpListenerException)
+                    {
+                    }
+                }) { IsBackground = true }.Start();
+
+                for (int lvCheck = 0; lvCheck < 3; lvCheck++)
+                {
+                    Helpers.CloseMessageBoxes(() => Assert.True(NetworkFunctions.TestProxyCredentials("http://127.0.0.1:48080/")));
+                }
+            }
         }
     }
 }

@@ -13,6 +13,7 @@ namespace NEM.Genaral_WinOS_Functions
         Windows_2000,
         Windows_XP,
         Windows_Vista,
+        Windows_7,
         Windows_8,
         Windows_8_1
     }

@@ -68,7 +68,7 @@ namespace NEM.Genaral_WinOS_Functions
                         break;
 
                     case 6:
-                        // Minor values above 2 under major 6 leave the result as Unknown.
+                        // Minor values above 3 under major 6 leave the result as Unknown.
                         switch (lvVersion.Minor)
                         {
                             case 0:
@@ -76,10 +76,14 @@ namespace NEM.Genaral_WinOS_Functions
                                 break;
 
                             case 1:
-                                lvValue = OSVersion.Windows_8;
+                                lvValue = OSVersion.Windows_7;
                                 break;
 
                             case 2:
+                                lvValue = OSVersion.Windows_8;
+                                break;
+
+                            case 3:
                                 lvValue = OSVersion.Windows_8_1;
                                 break;
                         }

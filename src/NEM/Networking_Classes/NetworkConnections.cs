@@ -214,8 +214,8 @@ namespace NEM.Networking_Classes
                 _Subnet = lvCurrentObj.GetProp("IPSubnet");
                 _Gateway = lvCurrentObj.GetProp("DefaultIPGateway");
                 _DNSServers = lvCurrentObj.GetPropList("DNSServerSearchOrder");
-                // A null DNSHostName throws here, leaving the fields above already set.
-                _DNSHostName = lvCurrentObj["DNSHostName"].ToString();
+                // A null DNSHostName, as on an adapter without IP, gives an empty string.
+                _DNSHostName = Convert.ToString(lvCurrentObj["DNSHostName"]);
             }
             catch (Exception)
             {

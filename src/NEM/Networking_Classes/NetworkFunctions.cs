@@ -31,6 +31,7 @@ namespace NEM.Networking_Classes {
                 Globals.Logger.LogMessage(string.Format("Error trying to ping address {0}", pAddress), ex);
             }
 
+            _Ping.Dispose();
             return _reply;
         }
 
@@ -88,6 +89,9 @@ namespace NEM.Networking_Classes {
                 _Success = false;
                 _macStringAddress = ex.Message;
             }
+            finally {
+                newPro.Dispose();
+            }
 
             pSuccess = _Success;
 
@@ -111,6 +115,7 @@ namespace NEM.Networking_Classes {
                     Console.WriteLine("IsSIPServerAvailable: " + resp.StatusCode);
                     _success = true;
                 }
+                resp.Close();
             }
             catch (Exception) {
 
