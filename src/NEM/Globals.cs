@@ -168,11 +168,11 @@ namespace NEM
                        key.Close();
                     }
                 }
-                catch (Exception savesettx)
+                catch (Exception registryloadx)
                 {
                     
                     result = false;
-                    Logger.LogMessage($"Error Was trying to load form registry.", savesettx);
+                    Logger.LogMessage($"Error Was trying to load form registry.", registryloadx);
                 }
             }
             else

@@ -26,10 +26,7 @@ namespace NEM {
         private string _Notes = string.Empty;
         private NetworkConnection _NetworkConnection = new NetworkConnection();
         private IPAddressInfo _IPAddressInfo = new IPAddressInfo();
-        /// <summary>
-        /// Despite the field name, this holds the proxy settings behind ProxyInformation.
-        /// </summary>
-        private ProxyInfo _NetworkProfileSettings = new ProxyInfo();
+        private ProxyInfo _ProxyInformation = new ProxyInfo();
         /// <summary>
         /// Notification defaults are taken from the application settings when the profile is
         /// created. Later changes to those settings do not reach existing profiles.
@@ -70,7 +67,7 @@ namespace NEM {
         [Description("Extra Notes for this Profile.")]
         [Editor(typeof(FancyStringEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [DisplayName("3 - Profile Notes")]
-        public string Variable {
+        public string ProfileNotes {
             get {
                 return _Notes;
             }
@@ -111,10 +108,10 @@ namespace NEM {
         [DisplayName("Proxy Information")]
         public ProxyInfo ProxyInformation {
             get {
-                return _NetworkProfileSettings;
+                return _ProxyInformation;
             }
             set {
-                _NetworkProfileSettings = value;
+                _ProxyInformation = value;
             }
         }
 

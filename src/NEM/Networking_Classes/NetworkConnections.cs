@@ -200,22 +200,22 @@ namespace NEM.Networking_Classes
         /// <summary>
         /// Load Data into Network Conenction class from a WMI Management Object
         /// </summary>
-        /// <param name="lvCurrentObj"></param>
-        public void PopulateFromObj(ManagementObject lvCurrentObj)
+        /// <param name="pCurrentObj"></param>
+        public void PopulateFromObj(ManagementObject pCurrentObj)
         {
 
-            _Connection = lvCurrentObj;
+            _Connection = pCurrentObj;
             try
             {
-                _Name = lvCurrentObj["Caption"].ToString();
+                _Name = pCurrentObj["Caption"].ToString();
                 // Only the first address, subnet and gateway are kept from each WMI array; an
                 // adapter with none gets empty strings.
-                _IPAddress = lvCurrentObj.GetProp("IPAddress");
-                _Subnet = lvCurrentObj.GetProp("IPSubnet");
-                _Gateway = lvCurrentObj.GetProp("DefaultIPGateway");
-                _DNSServers = lvCurrentObj.GetPropList("DNSServerSearchOrder");
+                _IPAddress = pCurrentObj.GetProp("IPAddress");
+                _Subnet = pCurrentObj.GetProp("IPSubnet");
+                _Gateway = pCurrentObj.GetProp("DefaultIPGateway");
+                _DNSServers = pCurrentObj.GetPropList("DNSServerSearchOrder");
                 // A null DNSHostName, as on an adapter without IP, gives an empty string.
-                _DNSHostName = Convert.ToString(lvCurrentObj["DNSHostName"]);
+                _DNSHostName = Convert.ToString(pCurrentObj["DNSHostName"]);
             }
             catch (Exception)
             {
