@@ -59,7 +59,7 @@ namespace NEM
             // This stays true unless the registry write or the file write fails. The rename step
             // throws instead of changing it.
             bool result = true; //assume
-            Logger.LogMessage($"*****Enter Function***** \nFunction: [{"SaveApplicationSettings"}] \n Parameters: [{pSaveType.ToString()}]");
+            Logger.LogMessage($"*****Enter Function***** \nFunction: [{nameof(SaveApplicationSettings)}] \n Parameters: [{pSaveType}]");
             
             // Any value other than Registry is treated as a file save.
             if(pSaveType == SaveType.Registry)
@@ -68,17 +68,17 @@ namespace NEM
                 try
                 {
                     RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\\\Sample Company\\\\Network Environment Manager");
-                    Logger.LogMessage($"Open/Create SubKey");
+                    Logger.LogMessage("Open/Create SubKey");
                     // The whole settings object is stored as one JSON string under a single value
                     // name. Loading reads back that same name.
                     key.SetValue("Application Settings", ApplicationSettings.ToJson(), RegistryValueKind.ExpandString);
                     key.Close();
-                    Logger.LogMessage($"Saved settings to Registry key.");
+                    Logger.LogMessage("Saved settings to Registry key.");
                 }
                 catch(Exception registryx)
                 {
 
-                    Logger.LogMessage($"Error. Was trying to Save to registry.", registryx);
+                    Logger.LogMessage("Error. Was trying to Save to registry.", registryx);
 
                     result = false;
                 }
@@ -88,7 +88,7 @@ namespace NEM
                 // one in use.
                 if (File.Exists(ApplicationFolderPath + "Application Settings"))
                 {
-                    Logger.LogMessage($"Found File Configuration for Application Settings. Will now try to rename File.");
+                    Logger.LogMessage("Found File Configuration for Application Settings. Will now try to rename File.");
                     try
                     {
                         // The existing backup is deleted first because File.Move throws when the
@@ -100,7 +100,7 @@ namespace NEM
                     }
                     catch(Exception MoveFielx)
                     {
-                        Logger.LogMessage($"Failed to Rename Application Settings File. Exception.", MoveFielx);
+                        Logger.LogMessage("Failed to Rename Application Settings File. Exception.", MoveFielx);
                         MessageBox.Show($"Error Removing Old Config File: {MoveFielx.Message}");
                         // A failed rename is reported to the user and then rethrown, so the caller
                         // sees an exception rather than a false result, even when the registry
@@ -142,19 +142,19 @@ namespace NEM
         public static bool LoadApplicationSettings(SaveType pSaveType = SaveType.Registry, string pFullFilePath = "")
         {
             bool result = true; //Assume
-            Logger.LogMessage($"*****Enter Function***** \nFunction: [{"LoadApplicationSettings"}] \n Parameters: [{pSaveType.ToString()}]");
+            Logger.LogMessage($"*****Enter Function***** \nFunction: [{nameof(LoadApplicationSettings)}] \n Parameters: [{pSaveType}]");
             if (pSaveType == SaveType.Registry)
             {
                 try
                 {
-                    Logger.LogMessage($"Try to Open Registry Key Holding Proxy Info");
+                    Logger.LogMessage("Try to Open Registry Key Holding Proxy Info");
                     // This opens the key without creating it, so a user who has never saved to the
                     // registry gets null here rather than an empty key.
                     RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\\\Sample Company\\\\Network Environment Manager", true);
                     if (key == null)
                     {
                         result = false;
-                        Logger.LogMessage($"ERROR Could not find the Registry SubKey");
+                        Logger.LogMessage("ERROR Could not find the Registry SubKey");
                     }
                     else
                     {
@@ -172,14 +172,14 @@ namespace NEM
                 {
                     
                     result = false;
-                    Logger.LogMessage($"Error Was trying to load form registry.", registryloadx);
+                    Logger.LogMessage("Error Was trying to load form registry.", registryloadx);
                 }
             }
             else
             {
                 try
                 {
-                    Logger.LogMessage($"Trying to load settings form File.");
+                    Logger.LogMessage("Trying to load settings form File.");
                     //Find the files
                     if (File.Exists(ApplicationFolderPath + "Application Settings"))
                     {
@@ -202,7 +202,7 @@ namespace NEM
                 catch (Exception fileloadx)
                 {
                     result = false;
-                    Logger.LogMessage($"Failed to load Application Settings from file. ", fileloadx);
+                    Logger.LogMessage("Failed to load Application Settings from file. ", fileloadx);
                 }
             }
             // The logger's folder and file name are taken from whatever settings are current, so
