@@ -128,10 +128,10 @@ public class IPAddressInfo
             //Switch for IP version.
             switch (lvValue.AddressFamily)
             {
-                case System.Net.Sockets.AddressFamily.InterNetwork:
+                case AddressFamily.InterNetwork:
                     break;
                    
-                case System.Net.Sockets.AddressFamily.InterNetworkV6:
+                case AddressFamily.InterNetworkV6:
                     break;
                    
                 default:

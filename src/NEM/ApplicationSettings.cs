@@ -331,7 +331,7 @@ namespace NEM
                     byte[] buffer = new byte[stream.Length];
                     // The stream is rewound because XmlSerializer leaves the position at the end
                     // after writing.
-                    stream.Position = 0l;
+                    stream.Position = 0;
                     stream.Read(buffer, 0, buffer.Length);
                     serializedString = Encoding.UTF8.GetString(buffer);
                 }
@@ -367,7 +367,7 @@ namespace NEM
             string lvValue = string.Empty;
             try
             {
-                lvValue = Newtonsoft.Json.JsonConvert.SerializeObject(pObj);
+                lvValue = JsonConvert.SerializeObject(pObj);
             }
             catch (Exception)
             {

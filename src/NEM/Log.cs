@@ -161,7 +161,7 @@ namespace NEM
             if (containsABadCharacter.IsMatch(testName)) 
             { 
                 return false; 
-            };
+            }
 
             return true;
         }

@@ -94,8 +94,8 @@ namespace NEM.Genaral_WinOS_Functions
             MessageBox.Show("operating System: " + (lvValue.ToString()) + "\n" +
                                       "OS Version: " + lvInfo.Version.ToString() + "\n" +
                                                 "OS Platoform: " + lvInfo.Platform.ToString() + "\n" +
-                                               "OS SP: " + lvInfo.ServicePack.ToString() + "\n" +
-                                                                 "OS Version String: " + lvInfo.VersionString.ToString());
+                                               "OS SP: " + lvInfo.ServicePack + "\n" +
+                                                                 "OS Version String: " + lvInfo.VersionString);
 
             return lvValue;
 

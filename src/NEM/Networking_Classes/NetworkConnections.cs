@@ -62,14 +62,14 @@ namespace NEM.Networking_Classes
                         lvTempConnection.PopulateFromObj(lvCurrentObj);
                         // A refreshed entry is moved to the end of the list, so repeated refreshes
                         // reorder connections.
-                        _NetworkConnections.Remove(_NetworkConnections.Where(lvConnection => lvConnection.Name == (string)lvCurrentObj["Caption"]).FirstOrDefault());
+                        _NetworkConnections.Remove(lvTempConnection);
                         _NetworkConnections.Add(lvTempConnection);
                     }
                     else
                     {
                         if (Globals.ApplicationSettings.OnlyIPEnabled)
                         {
-                            if ((bool)lvCurrentObj["IPEnabled"] == true)
+                            if ((bool)lvCurrentObj["IPEnabled"])
                             {
                                 lvAddConnection = true;
                             }
@@ -286,7 +286,7 @@ namespace NEM.Networking_Classes
                         lvKey.SetValue("IPAddress", pAddressInfo.IP);
                         lvKey.SetValue("SubnetMask", pAddressInfo.Subnet);
                         lvKey.SetValue("DefaultIPGateway", pAddressInfo.Gateway);
-                        lvKey.SetValue("NameServer", (pAddressInfo.DnsServer.FirstOrDefault() == null) ? "" : pAddressInfo.DnsServer.FirstOrDefault().ToString());
+                        lvKey.SetValue("NameServer", (pAddressInfo.DnsServer.FirstOrDefault() == null) ? "" : pAddressInfo.DnsServer.FirstOrDefault());
                     }
                     _Connection.InvokeMethod("EnableStatic", new object[] { new string[] { pAddressInfo.IP }, new string[] { pAddressInfo.Subnet } });
                     // Metric 1 is given for the single gateway; SetGateways expects one metric per
