@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Net;
 
 namespace NEM {
     /// <summary>
@@ -63,7 +64,7 @@ namespace NEM {
                     lvReturn = false;
                     lvMessage = "Please check Proxy Address as it did not pass validation.";
                 }
-                else if (_Port < 1 || _Port > 65535) {
+                else if (_Port < 1 || _Port > IPEndPoint.MaxPort) {
                     lvReturn = false;
                     lvMessage = "Please check Proxy Port as it must be between 1 and 65535.";
                 }
